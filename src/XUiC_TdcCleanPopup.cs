@@ -67,11 +67,11 @@ public class XUiC_TdcCleanPopup : XUiController
         TdcConfig.Load(modDir);
         male = player.IsMale;
 
-        // Trader numbers start at 1, so a missing or non-positive cvar falls back to trader 1.
+        // Trader numbers start at 1, so a missing cvar means trader 1, and a non-positive one shows
+        // trader 1's content but keeps its own number for the day stamp, the key the gate reads.
         int num = 1;
         if (player.Buffs.HasCustomVar("tdcCurTraderNum")) num = (int)player.Buffs.GetCustomVar("tdcCurTraderNum");
-        if (num <= 0) num = 1;
-        trader = PickTrader(num);
+        trader = PickTrader(num > 0 ? num : 1);
         // Stamp the current day as this trader's last visit.
         int day = GameUtils.WorldTimeToDays(GameManager.Instance.World.GetWorldTime());
         // The key uses the number that was read, even when PickTrader fell back to another trader.
