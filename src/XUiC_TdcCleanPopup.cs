@@ -501,4 +501,10 @@ public class TdcAudio : MonoBehaviour
             }
         }
     }
+
+    // A loaded clip outlives its object unless it is destroyed with it.
+    private void OnDestroy()
+    {
+        if (src != null && src.clip != null) UnityEngine.Object.Destroy(src.clip);
+    }
 }

@@ -6,6 +6,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Text;
 
 namespace UnityEngine
@@ -56,6 +57,8 @@ namespace UnityEngine
             if (obj is GameObject go)
             {
                 foreach (Transform child in go.transform.children.ToArray()) Destroy(child.gameObject);
+                // Unity calls OnDestroy on each behaviour of an object that is destroyed.
+                foreach (MonoBehaviour b in go.components.OfType<MonoBehaviour>()) b.GetType().GetMethod("OnDestroy", BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public)?.Invoke(b, null);
                 go.components.ForEach(c => Live.Remove(c));
             }
             Live.Remove(obj);
