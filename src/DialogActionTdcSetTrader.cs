@@ -19,6 +19,6 @@ public class DialogActionTdcSetTrader : BaseDialogAction
         }
 
         // Always written, so a trader without tdcTraderNum resets the current trader to 0.
-        player.Buffs.SetCustomVar("tdcCurTraderNum", (float)num);
+        player.Buffs.SetCustomVar("tdcCurTraderNum", num);
     }
 }

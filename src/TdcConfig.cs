@@ -41,7 +41,7 @@ public static class TdcConfig
         // before the exception in place; ApplyDefaults still runs afterwards.
         try
         {
-            string path = System.IO.Path.Combine(System.IO.Path.Combine(modDir, "Config"), "TraderDiscountClean.xml");
+            string path = Path.Combine(Path.Combine(modDir, "Config"), "TraderDiscountClean.xml");
             if (File.Exists(path))
             {
                 XElement root = XDocument.Load(path).Root;

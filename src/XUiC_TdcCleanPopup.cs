@@ -62,7 +62,7 @@ public class XUiC_TdcCleanPopup : XUiController
         base.OnOpen();
         EntityPlayer player = xui.playerUI.entityPlayer;
         if (player == null) return;
-        try { modDir = System.IO.Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location); }
+        try { modDir = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location); }
         catch { modDir = ""; }
         TdcConfig.Load(modDir);
         male = player.IsMale;
@@ -75,7 +75,7 @@ public class XUiC_TdcCleanPopup : XUiController
         // Stamp the current day as this trader's last visit.
         int day = GameUtils.WorldTimeToDays(GameManager.Instance.World.GetWorldTime());
         // The key uses the number that was read, even when PickTrader fell back to another trader.
-        player.Buffs.SetCustomVar("tdcLastDay" + num.ToString(), (float)day, true);
+        player.Buffs.SetCustomVar("tdcLastDay" + num, day, true);
         // Aftermath lines left over from an earlier opening are discarded.
         aftermath.Clear();
         SetXuiVisible(true);
@@ -263,7 +263,7 @@ public class XUiC_TdcCleanPopup : XUiController
         List<TdcLine> list;
         if (tr.Reveals.TryGetValue(percent, out list)) return PickLine(list);
         // A percent with no matching reveal lines gets a generated line.
-        return percent.ToString() + " percent off.";
+        return percent + " percent off.";
     }
 
     private string PickLine(List<TdcLine> list)
@@ -474,7 +474,7 @@ public class TdcAudio : MonoBehaviour
     {
         if (!File.Exists(filePath))
         {
-            UnityEngine.Debug.LogWarning("[TraderDiscountClean] Sound file not found: " + filePath);
+            Debug.LogWarning("[TraderDiscountClean] Sound file not found: " + filePath);
             yield break;
         }
         // Any extension other than .ogg or .mp3 is decoded as WAV.
@@ -489,7 +489,7 @@ public class TdcAudio : MonoBehaviour
             yield return req.SendWebRequest();
             if (req.result != UnityWebRequest.Result.Success)
             {
-                UnityEngine.Debug.LogWarning("[TraderDiscountClean] Sound load failed (" + filePath + "): " + req.error);
+                Debug.LogWarning("[TraderDiscountClean] Sound load failed (" + filePath + "): " + req.error);
                 yield break;
             }
             AudioClip clip = DownloadHandlerAudioClip.GetContent(req);
