@@ -53,7 +53,7 @@ public class XUiC_TdcCleanPopup : XUiController
         {
             continueButton = btn as XUiC_SimpleButton;
             if (continueButton != null)
-                continueButton.OnPressed += new XUiEvent_OnPressEventHandler(OnContinue);
+                continueButton.OnPressed += OnContinue;
         }
     }
 
@@ -84,7 +84,7 @@ public class XUiC_TdcCleanPopup : XUiController
         if (UnityEngine.Random.Range(0, 100) >= TdcConfig.SuccessChance)
         {
             // Phase -1 marks a failed attempt, and the next Continue press closes the window.
-            phase = -1;                                    // attempt failed
+            phase = -1;
             failLine = PickLine(TdcConfig.FailLines);
             if (messageLabel != null) messageLabel.Text = Speaker(failLine);
             PlayVoice("refuse");
