@@ -174,8 +174,8 @@ public class XUiC_TdcCleanPopup : XUiController
         if (overlayImage != null) overlayImage.color = new Color(0f, 0f, 0f, blackAlpha);
         // Picture and text follow the black fade-in until holdEnd, then fade out together with the
         // black.
-        bool stage = phaseTime < holdEnd;
-        float contentAlpha = stage ? Mathf.Clamp01(phaseTime / FadeTime) : blackAlpha;
+        bool beforeFadeOut = phaseTime < holdEnd;
+        float contentAlpha = beforeFadeOut ? Mathf.Clamp01(phaseTime / FadeTime) : blackAlpha;
         if (overlayText != null) overlayText.color = new Color(1f, 1f, 1f, contentAlpha);
         if (overlayRawImage != null) overlayRawImage.color = new Color(1f, 1f, 1f, contentAlpha);
 
@@ -197,8 +197,8 @@ public class XUiC_TdcCleanPopup : XUiController
             // Continue on the SAME main (dialogue) box — no second box.
             if (messageLabel != null) messageLabel.Text = Speaker(revealLine);
             // Voice trigger is "good" from 10 percent upward, "mid" for 1 to 9 and "bad" for zero.
-            string when = discountPercent >= 10 ? "good" : (discountPercent > 0 ? "mid" : "bad");
-            PlayVoice(when);
+            string trigger = discountPercent >= 10 ? "good" : (discountPercent > 0 ? "mid" : "bad");
+            PlayVoice(trigger);
         }
     }
 
@@ -270,12 +270,12 @@ public class XUiC_TdcCleanPopup : XUiController
     {
         if (list == null || list.Count == 0) return "";
         List<string> filtered = new List<string>();
-        string sx = male ? "male" : "female";
+        string playerGender = male ? "male" : "female";
         for (int i = 0; i < list.Count; i++)
         {
             string g = list[i].Gender;
             // An empty gender means the line suits either sex.
-            if (g.Length == 0 || g == sx) filtered.Add(list[i].Text);
+            if (g.Length == 0 || g == playerGender) filtered.Add(list[i].Text);
         }
         // When no line matches the player's sex, the first entry is used regardless of its gender.
         if (filtered.Count == 0) return list[0].Text;
@@ -286,11 +286,11 @@ public class XUiC_TdcCleanPopup : XUiController
     {
         if (list == null || list.Count == 0) return null;
         List<TdcNarration> filtered = new List<TdcNarration>();
-        string sx = male ? "male" : "female";
+        string playerGender = male ? "male" : "female";
         for (int i = 0; i < list.Count; i++)
         {
             string g = list[i].Gender;
-            if (g.Length == 0 || g == sx) filtered.Add(list[i]);
+            if (g.Length == 0 || g == playerGender) filtered.Add(list[i]);
         }
         if (filtered.Count == 0) return list[0];
         return filtered[UnityEngine.Random.Range(0, filtered.Count)];
